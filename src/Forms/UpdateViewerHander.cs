@@ -1,0 +1,7 @@
+namespace DorriTia.Forms
+{
+    /// <summary>
+    /// Handler signature for events that carry UpdateViewerEventArgs.
+    /// </summary>
+    public delegate void UpdateViewerHander(object sender, UpdateViewerEventArgs e);
+}
