@@ -7,8 +7,6 @@ using System.Windows.Forms;
 
 namespace DorriTia.Forms
 {
-    public delegate void UpdateViewerHander(object sender, UpdateViewerEventArgs e);
-
     /// <summary>
     /// Shows text pushed through the static OnUpdateViewer event, or read from StreamReader on each
     /// timer tick.

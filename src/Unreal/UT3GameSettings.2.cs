@@ -322,7 +322,7 @@ namespace DorriTia.Unreal
 
         public void RunUCCCommand(UTUccCommand command, string actionFileParam, string modParams, Forms.GenericViewer viewer)
         {
-            if (command == UTUccCommand.NONE)
+            if (command == UTUccCommand.none)
             {
                 return;
             }

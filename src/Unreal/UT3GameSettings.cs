@@ -101,14 +101,14 @@ namespace DorriTia.Unreal
         /// </summary>
         public void SetBaseDirectories(string programDir, string userDir)
         {
-            this.m_Folders[UT3GameFolders.GameBaseDir] = programDir.TrimEnd(new char[] { '\\' });
+            this.m_Folders[UT3GameFolders.GameBase] = programDir.TrimEnd(new char[] { '\\' });
             this.m_Folders[UT3GameFolders.GameBin] = Path.Combine(programDir, "Binaries");
             this.m_Folders[UT3GameFolders.GameUTGame] = Path.Combine(programDir, "UTGame");
             this.m_Folders[UT3GameFolders.GameEngineConfig] = Path.Combine(programDir, "Engine\\Config");
             this.m_Folders[UT3GameFolders.GameUTGameConfig] = Path.Combine(programDir, "UTGame\\Config");
             this.m_Folders[UT3GameFolders.GamePackages] = Path.Combine(programDir, "UTGame\\CookedPC");
 
-            this.m_Folders[UT3GameFolders.UserBaseDir] = userDir.TrimEnd(new char[] { '\\' });
+            this.m_Folders[UT3GameFolders.UserBase] = userDir.TrimEnd(new char[] { '\\' });
             this.m_Folders[UT3GameFolders.UserUTGame] = Path.Combine(userDir, "UTGame");
             this.m_Folders[UT3GameFolders.UserCache] = Path.Combine(userDir, "UTGame\\Cache");
             this.m_Folders[UT3GameFolders.UserConfig] = Path.Combine(userDir, "UTGame\\Config");
