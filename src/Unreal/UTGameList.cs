@@ -29,7 +29,7 @@ namespace DorriTia.Unreal
 
         public UTGameList(UTGameList source)
         {
-            m_Games = new SerializableDictionary<string, UTGameSettings>(source.m_Games);
+            m_Games = new SerializableDictionary<string, UTGameSettings>(source.m_Games, StringComparer.OrdinalIgnoreCase);
             m_CurrentGame = source.m_CurrentGame;
         }
 

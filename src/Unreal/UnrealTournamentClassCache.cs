@@ -44,9 +44,7 @@ namespace DorriTia.Unreal
 
         public bool SaveMetaClasses(string filePath)
         {
-            // OpenWrite does not truncate, so writing a shorter list over a longer file leaves
-            // trailing bytes from the old content.
-            using (System.IO.FileStream stream = System.IO.File.OpenWrite(filePath))
+            using (System.IO.FileStream stream = System.IO.File.Create(filePath))
             {
                 XmlSerializer serializer = new XmlSerializer(typeof(List<string>));
                 serializer.Serialize(stream, this.metaClasses);
@@ -192,9 +190,11 @@ namespace DorriTia.Unreal
                 this.nodeLookup.Add(parent, parentNode);
             }
 
-            // TreeNodeCollection.Add throws if classNode already sits in another collection, so a
-            // second declaration of the same class in a later package fails here.
-            parentNode.Nodes.Add(classNode);
+            // The first declaration keeps the node's place, as it keeps the package.
+            if (classNode.Parent == null)
+            {
+                parentNode.Nodes.Add(classNode);
+            }
         }
 
         public bool SaveCache(string filePath)
@@ -383,9 +383,7 @@ namespace DorriTia.Unreal
                     if (totalBytesRead == 0)
                     {
                         readOffset = 0;
-                        // The first read fills 1526 of the 1536 bytes; the last 10 keep whatever
-                        // was in the buffer.
-                        readLen = 1526;
+                        readLen = 1536;
                     }
                     else
                     {

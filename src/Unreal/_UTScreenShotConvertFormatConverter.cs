@@ -88,11 +88,10 @@ namespace DorriTia.Unreal
                 return (UTScreenShotConvertFormat)Enum.Parse(typeof(UTScreenShotConvertFormat), (string)value);
                 }
 
-            // These casts unbox, so each succeeds only when the boxed type matches the enum's
-            // underlying type; any other integral type throws InvalidCastException.
+            // Each value is unboxed to its own type before the cast to the enum.
             if (value.GetType() == typeof(short))
             {
-                return (UTScreenShotConvertFormat)value;
+                return (UTScreenShotConvertFormat)(short)value;
             }
 
             if (value.GetType() == typeof(int))
@@ -102,7 +101,7 @@ namespace DorriTia.Unreal
 
             if (value.GetType() == typeof(long))
             {
-                return (UTScreenShotConvertFormat)value;
+                return (UTScreenShotConvertFormat)(long)value;
             }
 
             // Any other type goes to the base, which throws NotSupportedException for types it
