@@ -72,5 +72,54 @@ namespace DorriTia.Tests
                     File.ReadAllLines(Path.Combine(system, "MyMod.int")));
             }
         }
+
+        [Fact]
+        public void VerboseAndLogModes()
+        {
+            using (TempFolder temp = new TempFolder())
+            {
+                string system = MakeGame(temp);
+                string output;
+                Assert.Equal(0, Run(system, system, "/V", out output));
+                Assert.Contains("Found class 'FastMutator' (metaclass 'Engine.Mutator').", output);
+                Assert.False(File.Exists(Path.Combine(system, "UTINTGenerator.log")));
+
+                // A log past 250,000 bytes is moved aside before the run appends to a new one.
+                string log = Path.Combine(system, "UTINTGenerator.log");
+                File.WriteAllText(log, new string('x', 250001));
+                Assert.Equal(0, Run(system, system, "-l", out output));
+                Assert.Equal(250001, new FileInfo(Path.Combine(system, "UTINTGenerator.1.log")).Length);
+                string[] lines = File.ReadAllLines(log);
+                Assert.Matches(@"^\d{4}-\d\d-\d\d \d\d:\d\d:\d\d \*\*\* UTINTGenerator.exe Started \*\*\*$", lines[0]);
+                Assert.Contains(lines, line => line.EndsWith(" No eligable classes found in 'Plain.u'."));
+            }
+        }
+
+        [Fact]
+        public void UsageAndErrors()
+        {
+            using (TempFolder temp = new TempFolder())
+            {
+                string system = MakeGame(temp);
+                string output;
+                Assert.Equal(0, Run(system, system, "/?", out output));
+                Assert.Contains("USAGE: UTINTGenerator.exe ([/?] | [/V] [/L] <UnrealTouranment system path>)", output);
+                Assert.False(File.Exists(Path.Combine(system, "MyMod.int")));
+                Assert.False(File.Exists(Path.Combine(system, "ClassCache.xml")));
+
+                foreach (string badSwitch in new string[] { "/X", "-verbose" })
+                {
+                    Assert.Equal(2, Run(system, system, badSwitch, out output));
+                    Assert.Contains("Invalid switch '" + badSwitch + "'.", output);
+                    Assert.Contains("USAGE:", output);
+                }
+                Assert.False(File.Exists(Path.Combine(system, "MyMod.int")));
+
+                string other = Directory.CreateDirectory(Path.Combine(temp.Path, "Other")).FullName;
+                Assert.Equal(3, Run(other, other, "", out output));
+                Assert.Contains("You must run this application from the Unreal Tournament system folder.", output);
+                Assert.Contains("USAGE:", output);
+            }
+        }
     }
 }
