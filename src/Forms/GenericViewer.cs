@@ -37,6 +37,8 @@ namespace DorriTia.Forms
 
         protected override void Dispose(bool disposing)
         {
+            // The static event no longer holds on to this viewer.
+            OnUpdateViewer -= new UpdateViewerHander(Form_UpdateViewer);
             if (disposing && (components != null))
             {
                 components.Dispose();
@@ -229,7 +231,7 @@ namespace DorriTia.Forms
             process.StartInfo.RedirectStandardOutput = true;
             process.StartInfo.CreateNoWindow = true;
 
-            // Without this, Exited never fires and the timer never releases the reader.
+            // Without this, Exited never fires and the process is never released.
             process.EnableRaisingEvents = true;
 
             Trace.WriteLine(string.Format("Executing{2}: {0} {1}\r\n",
@@ -239,23 +241,45 @@ namespace DorriTia.Forms
                 ));
 
             process.Exited += new EventHandler(Process_Exited);
+            // The output is read off the UI thread and each line is pushed to the viewer as it
+            // comes, so nothing waits on the pipe.
+            process.OutputDataReceived += new DataReceivedEventHandler(Process_OutputDataReceived);
 
             // Set before Start so an Exited that fires early is not overwritten afterwards.
             attachedProcessedEnded = false;
 
-            process.Start();
-            this.streamReader = process.StandardOutput;
-
-            this.Show();
-            // Spins until the process has exited or its output reaches end of stream.
-            do
+            // Held until the output is being read, so Exited cannot release the process before.
+            lock (process)
             {
-            } while (!process.HasExited && !this.streamReader.EndOfStream) ;
+                process.Start();
+
+                this.Show();
+                process.BeginOutputReadLine();
+            }
+        }
+
+        private void Process_OutputDataReceived(object sender, DataReceivedEventArgs e)
+        {
+            // Null marks the end of the output.
+            if (e.Data != null && !this.IsDisposed)
+            {
+                Form_UpdateViewer(this, new UpdateViewerEventArgs(new string[] { e.Data }, true));
+                // Log viewers do not echo to Trace; other viewers mirror every line there.
+                if (!this.isLogViewer)
+                    System.Diagnostics.Trace.WriteLine(e.Data);
+            }
         }
 
         private void Process_Exited(object sender, EventArgs e)
         {
             attachedProcessedEnded = true;
+            lock (sender)
+            {
+                // Waits for the last lines of output, then releases the process.
+                ((Process)sender).WaitForExit();
+                ((Process)sender).Dispose();
+            }
+            Trace.WriteLine("External process ended");
         }
 
 

@@ -104,14 +104,13 @@ namespace DorriTia.Unreal
 
         protected string utDirectory;
         /// <summary>
-        /// These statics are one slot shared by every subclass, not one per game type; each
-        /// subclass's static constructor overwrites them, so the values are those of whichever
-        /// subclass was initialised last.
+        /// Each game object holds its own values, set by its game type's constructors, so games of
+        /// several types can be used side by side.
         /// </summary>
-        protected static string[] filesThatIDGame;
-        protected static string[] registryEntriesToCheck;
-        protected static uint uccFlags;
-        protected static string gameName;
+        protected string[] filesThatIDGame;
+        protected string[] registryEntriesToCheck;
+        protected uint uccFlags;
+        protected string gameName;
         protected static bool? isVista = null;
 
         public abstract Type GameSettingType
@@ -282,8 +281,8 @@ namespace DorriTia.Unreal
                 // the path.
                 utDirectory = value.Replace(System.IO.Path.AltDirectorySeparatorChar, System.IO.Path.DirectorySeparatorChar);
                 // gameName is filled only while empty, from the last path segment:
-                // "C:\Games\UT2004\" gives "UT2004". A static constructor that sets gameName takes
-                // precedence.
+                // "C:\Games\UT2004\" gives "UT2004". A game type's constructor that sets gameName
+                // takes precedence.
                 if (string.IsNullOrEmpty(gameName))
                 {
                     string temp = utDirectory;
@@ -803,13 +802,13 @@ namespace DorriTia.Unreal
                     {
                         do
                         {
-                            // The first read fills from offset 0 with up to 1526 bytes; later
+                            // The first read fills from offset 0 with up to 1536 bytes; later
                             // reads fill offsets 512 to 1535, right after the 512 bytes kept from
                             // the last pass.
                             if (read == 0)
                             {
                                 startIndex = 0;
-                                endIndex = 2 * 512 + 512 - 10;
+                                endIndex = 2 * 512 + 512;
                             }
                             else
                             {
@@ -825,6 +824,9 @@ namespace DorriTia.Unreal
                             }
                             iIndex += read;
                             count += read;
+                            // A short last read leaves bytes of the pass before in the window;
+                            // they are cleared, not scanned again.
+                            Array.Clear(byteRead, startIndex + read, endIndex - read);
 
                             // Folds the listed capital letters to lower case in place, so those
                             // letters match the lower-case patterns whatever case the file used.
@@ -850,7 +852,7 @@ namespace DorriTia.Unreal
                                             // matching begins at the byte after the space, not at
                                             // the space itself.
                                             iIndex++;
-                                            if (byteRead[iIndex] != u[j])
+                                            if (iIndex >= byteRead.Length || byteRead[iIndex] != u[j])
                                             {
                                                 break;
                                             }
@@ -1028,7 +1030,7 @@ namespace DorriTia.Unreal
 
     public class UnrealTournament3Game : UnrealEngine3Game
     {
-        static UnrealTournament3Game()
+        private void SetGameInfo()
         {
             filesThatIDGame = new string[] { "$(UT3GameFolders.GameBin)\\UT3.exe" };
 
@@ -1041,10 +1043,12 @@ namespace DorriTia.Unreal
         public UnrealTournament3Game(UT3GameSettings ut3GameSettings)
             : base(ut3GameSettings)
         {
+            SetGameInfo();
         }
 
         protected UnrealTournament3Game()
         {
+            SetGameInfo();
         }
 
         public override string DefaultGameDirectory
@@ -1075,7 +1079,7 @@ namespace DorriTia.Unreal
             }
         }
 
-        static UnrealTournament2004Game()
+        private void SetGameInfo()
         {
             filesThatIDGame = new string[] { @"System\UT2004.exe", @"System\ut2004demo.exe" };
             registryEntriesToCheck = new string[] { 
@@ -1089,10 +1093,12 @@ namespace DorriTia.Unreal
         public UnrealTournament2004Game(string gameDirectory)
             : base(gameDirectory)
         {
+            SetGameInfo();
         }
 
         protected UnrealTournament2004Game()
         {
+            SetGameInfo();
         }
 
         public override string DefaultGameDirectory
@@ -1114,7 +1120,7 @@ namespace DorriTia.Unreal
             }
         }
 
-        static UnrealTournament2003Game()
+        private void SetGameInfo()
         {
             filesThatIDGame = new string[] { @"System\UT2003.exe", @"System\ut2003demo.exe" };
             registryEntriesToCheck = new string[] { 
@@ -1126,10 +1132,12 @@ namespace DorriTia.Unreal
         public UnrealTournament2003Game(string gameDirectory)
             : base(gameDirectory)
         {
+            SetGameInfo();
         }
 
         protected UnrealTournament2003Game()
         {
+            SetGameInfo();
         }
 
         public override string DefaultGameDirectory
@@ -1151,7 +1159,7 @@ namespace DorriTia.Unreal
             }
         }
 
-        static UnrealTournamentGame()
+        private void SetGameInfo()
         {
             filesThatIDGame = new string[] { @"System\UnrealTournament.exe" };
             gameName = "UT";
@@ -1160,10 +1168,12 @@ namespace DorriTia.Unreal
         public UnrealTournamentGame(string gameDirectory)
             : base(gameDirectory)
         {
+            SetGameInfo();
         }
 
         protected UnrealTournamentGame()
         {
+            SetGameInfo();
         }
 
         public override string DefaultGameDirectory

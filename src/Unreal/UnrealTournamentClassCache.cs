@@ -393,6 +393,9 @@ namespace DorriTia.Unreal
 
                     readIn = file.Read(buffer, readOffset, readLen);
                     if (readIn == 0) { break; }
+                    // A short last read leaves bytes of the read before behind it; they are cleared,
+                    // not scanned again.
+                    Array.Clear(buffer, readOffset + readIn, readLen - readIn);
                     totalBytesRead += readIn;
                     //copy everything into a line buffer and use that instead.
                     Array.Copy(buffer, lineBuf, lineBuf.Length);

@@ -25,9 +25,10 @@ namespace DorriTia.Unreal
         /// <returns>Indicates whether the conversion is possible, based on the source type.</returns>
         public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)
         {
-            // Only ImageFormat is added here; other source types report whatever the base
-            // converter reports, even those ConvertFrom handles directly.
-            if (sourceType == typeof(ImageFormat))
+            // The types ConvertFrom handles directly; others report whatever the base converter
+            // reports.
+            if (sourceType == typeof(ImageFormat) || sourceType == typeof(string) ||
+                sourceType == typeof(short) || sourceType == typeof(int) || sourceType == typeof(long))
             {
                 return true;
             }

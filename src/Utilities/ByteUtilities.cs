@@ -251,13 +251,15 @@ namespace DorriTia.Utilities
         public static void ReplaceBytes(ref byte[] buffer, byte[] findBytes, byte[] replaceBytes)
         {
             int index = -1;
+            // Bytes are found in the buffer as it was, so no replaced byte is replaced again.
+            byte[] source = (byte[])buffer.Clone();
 
             for (int i = 0; i < findBytes.Length; i++)
             {
-                // If replaceBytes[i] equals findBytes[i], this loop never ends.
+                // Each search starts past the last byte found, so it ends at the buffer's end.
                 do
                 {
-                    index = Array.IndexOf<byte>(buffer, findBytes[i]);
+                    index = Array.IndexOf<byte>(source, findBytes[i], index + 1);
                     if (index != -1)
                         buffer[index] = replaceBytes[i];
                 } 

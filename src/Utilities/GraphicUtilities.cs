@@ -16,13 +16,14 @@ namespace DorriTia.Utilities
         {
             try
             {
-                // The Bitmap is never disposed, so the source file stays open until the object is
-                // collected.
-                Bitmap bmp = new Bitmap(inputBitmapFullPath);                
-                // The extension is fixed before saving, so the path written can differ from the
-                // one passed in.
-                SetFormatExtension(ref outputFullPath, imgFormat);
-                bmp.Save(outputFullPath, imgFormat);
+                // The Bitmap is disposed after saving, so the source file is not left open.
+                using (Bitmap bmp = new Bitmap(inputBitmapFullPath))
+                {
+                    // The extension is fixed before saving, so the path written can differ from the
+                    // one passed in.
+                    SetFormatExtension(ref outputFullPath, imgFormat);
+                    bmp.Save(outputFullPath, imgFormat);
+                }
                 return true;
             }
             catch
@@ -37,9 +38,12 @@ namespace DorriTia.Utilities
         {
             try
             {
-                Bitmap bmp = new Bitmap(inputBitmapFullPath);
-                // The caller owns the stream: it is written at its current position and left open.
-                bmp.Save(stream, imgFormat);
+                using (Bitmap bmp = new Bitmap(inputBitmapFullPath))
+                {
+                    // The caller owns the stream: it is written at its current position and left
+                    // open.
+                    bmp.Save(stream, imgFormat);
+                }
                 return true;
             }
             catch

@@ -109,10 +109,16 @@ namespace DorriTia.Tests
                 temp.Write(@"System/Straddle.u", Package(1514, "class Straddle extends Actor;"));
                 // Within the 512 bytes carried from one read window to the next.
                 temp.Write(@"System/Overlap.u", Package(1100, "class Overlap extends Actor;"));
+                // The last read is short: bytes of the read before it must not extend its declaration.
+                byte[] tail = new byte[1636];
+                Encoding.ASCII.GetBytes("Extra;").CopyTo(tail, 612);
+                Encoding.ASCII.GetBytes("class Tail extends Actor").CopyTo(tail, 1612);
+                temp.Write(@"System/Tail.u", tail);
                 cache.BuildCache();
 
                 Assert.Equal(new string[] { "Straddle" }, cache.GetClasses("Straddle"));
                 Assert.Single(WriteCache(cache), line => line == "object => Actor => Overlap");
+                Assert.DoesNotContain("ActorExtra", cache.GetClasses());
             }
         }
 

@@ -69,6 +69,12 @@ namespace DorriTia.Tests
                 Assert.Throws<InvalidUnrealModFolderException>(() => ut2004.GetExtractLocation("u", "NoMod"));
 
                 Assert.Throws<InvalidUnrealDirectoryException>(() => new UnrealTournament2004Game(Path.Combine(temp.Path, "Missing")));
+
+                // Each game type keeps its own identifying files, UCC commands and name.
+                File.Delete(Path.Combine(temp.Path, @"System/UnrealTournament.exe"));
+                Assert.False(ut.IsValidGameFolder());
+                Assert.True(ut2004.IsValidGameFolder());
+                Assert.Equal("UT False UT2004 True", ut.GameName + " " + ut.IsUCCCommandSupported(UTUccCommand.make) + " " + ut2004.GameName + " " + ut2004.IsUCCCommandSupported(UTUccCommand.make));
             }
         }
 
@@ -104,6 +110,10 @@ namespace DorriTia.Tests
                 UnrealTournament3Game game = new UnrealTournament3Game(new UT3GameSettings());
                 string script = temp.Write("script.bin", "\0\0Class Foo Extends Bar;\0");
                 string other = temp.Write("other.bin", "\0\0class Foo;\0");
+                // A header across the end of the first read window.
+                byte[] edge = new byte[3000];
+                System.Text.Encoding.ASCII.GetBytes("class Foo extends Bar;").CopyTo(edge, 1521);
+                Assert.Equal(".u", game.DetermineCacheFileExtention(temp.Write("edge.bin", edge), "Pack"));
                 Assert.Equal(".u", game.DetermineCacheFileExtention(script, "Pack"));
                 Assert.Equal(".ut3", game.DetermineCacheFileExtention(other, "DM-Deck"));
                 Assert.Equal(".upk", game.DetermineCacheFileExtention(other, "Pack"));

@@ -92,6 +92,12 @@ namespace DorriTia.Tests
                 string[] lines = File.ReadAllLines(log);
                 Assert.Matches(@"^\d{4}-\d\d-\d\d \d\d:\d\d:\d\d \*\*\* UTINTGenerator.exe Started \*\*\*$", lines[0]);
                 Assert.Contains(lines, line => line.EndsWith(" No eligable classes found in 'Plain.u'."));
+
+                // A log that cannot be opened fails the run.
+                File.Delete(log);
+                Directory.CreateDirectory(log);
+                Assert.Equal(1, Run(system, system, "/L", out output));
+                Assert.Contains("Exception: ", output);
             }
         }
 

@@ -60,6 +60,12 @@ namespace DorriTia.Tests
                     Assert.True(viewer.Visible);
                     string text = WaitForText(viewer, "parameter '-mod=Test'");
                     Assert.Contains("command 'make'" + Environment.NewLine + "UCC stand-in: parameter '-silent'" + Environment.NewLine + "UCC stand-in: parameter '-mod=Test'", text);
+
+                    // The viewer does not wait for a process that has not written yet.
+                    Stopwatch watch = Stopwatch.StartNew();
+                    viewer.RunProcess(new ProcessStartInfo("sh", "-c \"sleep 3; echo late\""));
+                    Assert.InRange(watch.Elapsed.TotalSeconds, 0, 2);
+                    Assert.EndsWith("late" + Environment.NewLine, WaitForText(viewer, "late"));
                 }
                 finally
                 {

@@ -41,6 +41,9 @@ namespace DorriTia.Tests
             Assert.Equal(" \r\nClass foo", ByteUtilities.ByteArrayToString(buffer, 1, 12));
             ByteUtilities.ForceLowerCase(ref buffer, Bytes("C"));
             Assert.Equal("class", ByteUtilities.ByteArrayToString(buffer, 4, 5));
+            // A byte that maps to itself is passed over, not found again without end.
+            Assert.True(System.Threading.Tasks.Task.Run(() => ByteUtilities.ReplaceBytes(ref buffer, Bytes("cf"), Bytes("cF"))).Wait(10000));
+            Assert.Equal("class Foo", ByteUtilities.ByteArrayToString(buffer, 4, 9));
         }
 
         [Fact]
@@ -58,6 +61,10 @@ namespace DorriTia.Tests
             Assert.Equal(new int[] { 1, 4, 10 }, words.BoyerMooreMatch(text).ToArray());
             Assert.Equal(new int[] { 1, 4, 10 }, words.TurboBoyerMooreMatch(text).ToArray());
             Assert.Equal(new int[] { 1, 4, 10 }, words.ApostolicoGiancarloMatch(text).ToArray());
+
+            // Chars above 255, in the pattern and in the text.
+            DorriTia.Utilities.StringMatch.BoyerMoore euro = new DorriTia.Utilities.StringMatch.BoyerMoore("\u20ACa");
+            Assert.Equal(new int[] { 1, 3 }, euro.BoyerMooreMatch("\u20AC\u20ACa\u20ACa").ToArray());
         }
 
         [Fact]

@@ -142,7 +142,7 @@ namespace BelbeVan.UTINTGenerator
                         UnrealTournamentClassCache classCache;
                         if (utGame.IsValidGameFolder())
                         {
-                            ProcessGameDir(log, verbose, exeDirectory, utGame, ref errorMessages, out classCache);
+                            exitCode = ProcessGameDir(log, verbose, exeDirectory, utGame, ref errorMessages, out classCache);
                         }
                         else
                         {
@@ -181,6 +181,7 @@ namespace BelbeVan.UTINTGenerator
             catch (Exception ex)
             {
                 // catch all errors...
+                exitCode = ReturnCode.UnspecifiedError;
                 Console.WriteLine("Exception: " + ex.ToString());
                 Log(false, log, ex.ToString());
             }
@@ -262,6 +263,7 @@ namespace BelbeVan.UTINTGenerator
 
                 cache.SaveCache(Path.Combine(exeDirectory, "ClassCache.xml"));
                 cache.SaveMetaClasses(Path.Combine(exeDirectory, "MetaClasses.xml"));
+                returnCode = Program.ReturnCode.Success;
             }
 
             catch (InvalidUnrealDirectoryException ex)

@@ -37,9 +37,9 @@ namespace DorriTia.Utilities.StringMatch
 
         private int[] BuildBadCharacterShift(string pattern)
         {
-            // The table has 256 entries, so a pattern or text char above 255 will go out of range
-            // in the lookups.
-            int[] badCharShift = new int[256];
+            // The table has an entry for every char value, so any pattern or text char can be
+            // looked up.
+            int[] badCharShift = new int[char.MaxValue + 1];
             
             //default shift is the pattern length
             for (int i = 0; i < badCharShift.Length; i++)
