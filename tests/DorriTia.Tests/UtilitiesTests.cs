@@ -42,7 +42,10 @@ namespace DorriTia.Tests
             ByteUtilities.ForceLowerCase(ref buffer, Bytes("C"));
             Assert.Equal("class", ByteUtilities.ByteArrayToString(buffer, 4, 5));
             // A byte that maps to itself is passed over, not found again without end.
-            Assert.True(System.Threading.Tasks.Task.Run(() => ByteUtilities.ReplaceBytes(ref buffer, Bytes("cf"), Bytes("cF"))).Wait(10000));
+            System.Threading.Thread replace = new System.Threading.Thread(() => ByteUtilities.ReplaceBytes(ref buffer, Bytes("cf"), Bytes("cF")));
+            replace.IsBackground = true;
+            replace.Start();
+            Assert.True(replace.Join(10000));
             Assert.Equal("class Foo", ByteUtilities.ByteArrayToString(buffer, 4, 9));
         }
 
