@@ -3,7 +3,7 @@ using System.IO;
 using System.Reflection;
 using Xunit;
 
-// Windows Forms objects and the game types' shared statics are used from one test at a time.
+// Windows Forms objects are used from one test at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace DorriTia.Tests
@@ -41,8 +41,8 @@ namespace DorriTia.Tests
     }
 
     /// <summary>
-    /// Runs a static method in a fresh AppDomain, where no game type's static constructor has run
-    /// yet, and hands back its result.
+    /// Runs a static method in a fresh AppDomain, apart from the games the other checks made, and
+    /// hands back its result.
     /// </summary>
     public class FreshDomain : MarshalByRefObject
     {
