@@ -296,7 +296,7 @@ namespace DorriTia.Unreal
                             System.IO.Path.AltDirectorySeparatorChar });
                     if (i != -1)
                     {
-                        gameName = temp.Substring(i = i + 1);
+                        gameName = temp.Substring(i + 1);
                     }
                 }
             }

@@ -253,10 +253,10 @@ namespace DorriTia.Unreal
             bool success = true;
             stream.WriteLine(node.FullPath);
 
-            foreach (object childNode in node.Nodes)
+            foreach (TreeNode childNode in node.Nodes)
             {
                 // Depth-first, parent line before its children; stops at the first failed child.
-                success = success && this.WriteCache(stream, (TreeNode)childNode);
+                success = success && this.WriteCache(stream, childNode);
                 if (!success) { break; }
             }
 
@@ -434,8 +434,7 @@ namespace DorriTia.Unreal
 
                         //ensure there is a 'class' declaration
 
-                        bool match = ByteUtilities.MatchBytes(lineBuf, pos, startToken);
-                        if (!match) { continue; }
+                        if (!ByteUtilities.MatchBytes(lineBuf, pos, startToken)) { continue; }
 
                         pos += startToken.Length;
                         ByteUtilities.EatWhiteSpace(lineBuf, ref pos, true);

@@ -143,8 +143,7 @@ namespace DorriTia.Utilities
 
                 for (int i = 0; i < findBytes.Length; i++)
                 {
-                    int bufferIndex = index + i;
-                    if (buffer[bufferIndex] != findBytes[i])
+                    if (buffer[index + i] != findBytes[i])
                     {
                         success = false;
                         break;
@@ -239,7 +238,7 @@ namespace DorriTia.Utilities
                     // is replaced, at a cost of one full search per replaced byte.
                     index = Array.IndexOf<byte>(buffer, bToLower);
                     if (index != -1)
-                        buffer[index] = (byte)(bToLower + (char)32);
+                        buffer[index] = (byte)(bToLower + 32);
 	            } while (index != -1);
             }
         }

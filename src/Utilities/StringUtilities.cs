@@ -22,7 +22,7 @@ namespace DorriTia.Utilities
             // here.
             if (Math.Abs(size) < 1024)
             {
-              return size.ToString() + " " + "bytes";
+              return size.ToString() + " bytes";
             }
             else
             {
@@ -32,7 +32,7 @@ namespace DorriTia.Utilities
               numberformat.NumberDecimalDigits = 0;
               // Sizes of 1024 or more are rounded up to whole KB with group separators from the
               // current culture, e.g. 1025 gives "2 KB" and 1536000 gives "1,500 KB".
-              return (Math.Ceiling(size / (double)1024)).ToString("n", numberformat) + " " + "KB";
+              return (Math.Ceiling(size / (double)1024)).ToString("n", numberformat) + " KB";
             }
         }
     }

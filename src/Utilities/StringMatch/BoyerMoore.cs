@@ -51,7 +51,7 @@ namespace DorriTia.Utilities.StringMatch
             // gets 1, 'b' gets 2 and 'c' gets 1.
             for (int i = 0; i < (pattern.Length - 1); i++)
             {
-                badCharShift[(int)pattern[i]] = pattern.Length - i - 1;
+                badCharShift[pattern[i]] = pattern.Length - i - 1;
             }
 
             return badCharShift;
