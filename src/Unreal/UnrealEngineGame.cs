@@ -790,7 +790,7 @@ namespace DorriTia.Unreal
                     // empty or larger files go straight to the name rule below.
                     DorriTia.Utilities.ByteMatch.BoyerMoore bmClass = new DorriTia.Utilities.ByteMatch.BoyerMoore(
                         DorriTia.Utilities.ByteUtilities.CharArrayToByteArray("class ".ToCharArray()));
-                    byte[] u = DorriTia.Utilities.ByteUtilities.CharArrayToByteArray("extends ".ToCharArray());
+                    byte[] extendsToken = DorriTia.Utilities.ByteUtilities.CharArrayToByteArray("extends ".ToCharArray());
                     int read = 0, iIndex = 0, startIndex = 0, endIndex = 0;
                     int count = 0;
 
@@ -808,7 +808,7 @@ namespace DorriTia.Unreal
                             if (read == 0)
                             {
                                 startIndex = 0;
-                                endIndex = 2 * 512 + 512;
+                                endIndex = byteRead.Length;
                             }
                             else
                             {
@@ -846,20 +846,20 @@ namespace DorriTia.Unreal
                                     {
                                         int j = 0;
                                         // start matching at the white space char
-                                        for (; j < u.Length; j++)
+                                        for (; j < extendsToken.Length; j++)
                                         {
                                             // The index is advanced before each compare, so
                                             // matching begins at the byte after the space, not at
                                             // the space itself.
                                             iIndex++;
-                                            if (iIndex >= byteRead.Length || byteRead[iIndex] != u[j])
+                                            if (iIndex >= byteRead.Length || byteRead[iIndex] != extendsToken[j])
                                             {
                                                 break;
                                             }
                                         }
                                         // Every byte of "extends " matched, so the file is taken
                                         // to hold script source.
-                                        if (j >= u.Length)
+                                        if (j >= extendsToken.Length)
                                         {
                                             retval = ".u";
                                             break;
@@ -869,9 +869,9 @@ namespace DorriTia.Unreal
                             }
                             // Keeps bytes 1024 to 1535 as the new 0 to 511 for the overlap
                             // described above.
-                            for (int irt = 1024; irt < byteRead.Length; irt++)
+                            for (int i = 1024; i < byteRead.Length; i++)
                             {
-                                byteRead[irt - 1024] = byteRead[irt];
+                                byteRead[i - 1024] = byteRead[i];
                             }
                         } while (retval == null && read == endIndex && count < 10 * 1024);
                     }
