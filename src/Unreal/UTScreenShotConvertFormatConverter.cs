@@ -80,14 +80,14 @@ namespace DorriTia.Unreal
                 // Every other ImageFormat, such as Png, is rejected here rather than passed to the
                 // base converter.
                 throw new NotSupportedException("Specified ImageFormat object is not supported by this converter.");
-                    }
+            }
 
             if (value.GetType() == typeof(string))
             {
                 // Enum.Parse is case-sensitive and throws ArgumentException for an unknown name; a
                 // numeric string such as "7" parses even if no member has that value.
                 return (UTScreenShotConvertFormat)Enum.Parse(typeof(UTScreenShotConvertFormat), (string)value);
-                }
+            }
 
             // Each value is unboxed to its own type before the cast to the enum.
             if (value.GetType() == typeof(short))
@@ -98,7 +98,7 @@ namespace DorriTia.Unreal
             if (value.GetType() == typeof(int))
             {
                 return (UTScreenShotConvertFormat)value;
-                    }
+            }
 
             if (value.GetType() == typeof(long))
             {
